@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class OnClickSendToWeb : MonoBehaviour {
+
+    public void SendToWeb(string Link) {
+
+        Application.OpenURL(Link);
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SceneItem : MonoBehaviour 
+{
+    public Sprite holdeableSprite;
+    public int ID = -1;
+}
