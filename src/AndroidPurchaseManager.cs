@@ -171,6 +171,7 @@ public class AndroidPurchaseManager : MonoBehaviour
         if (result.isSuccess) {
 
             _isInited = true;
+            instance.LoadAndWriteProducts(SA_Singleton<AndroidInAppPurchaseManager>.Instance.Inventory);
 
         }
         Debug.Log("Connection Responce: " + result.response.ToString() + " " + result.message);

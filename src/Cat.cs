@@ -249,7 +249,10 @@ public class Cat : MonoBehaviour
     }
     public void TriggerCatSkinBought()
     {
-
+        if (CatSkinBought != null)
+        {
+            CatSkinBought();
+        }
     }
     public void ForceCatReturn()
     {

@@ -35,6 +35,10 @@ public class CatChanel : MonoBehaviour {
 			yield return null;
 		}
 		instance = this;
+		CreateShopItemsAtContent(ref CatDressManager.instance.HatItems, HatContent, eSlotDressType.hat);
+		CreateShopItemsAtContent(ref CatDressManager.instance.GlassItems, GlassContent, eSlotDressType.glass);
+		CreateShopItemsAtContent(ref CatDressManager.instance.DressItems, DressContent, eSlotDressType.dress);
+		CreateShopItemsAtContent(ref CatDressManager.instance.TailItems, TailContent, eSlotDressType.tail);
 		this.gameObject.SetActive(false);
 	}
 	void OnEnable() {

@@ -9,6 +9,10 @@ public class GenerateRoomItems : MonoBehaviour {
     public int StartID = 120;
 
 	void Update () {
+		if(once){
+			once = false;
+			GenerateItems();
+		}
 	}
 
     void GenerateItems() {

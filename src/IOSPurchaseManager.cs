@@ -30,10 +30,24 @@ public class IOSPurchaseManager : MonoBehaviour
 		{
 			instance = this;
 		}
+		Prices = new Dictionary<string, string>();
+		IOSInAppPurchaseManager.OnStoreKitInitComplete += OnStoreKitInitComplete;
+		IOSInAppPurchaseManager.OnTransactionComplete += OnTransactionComplete;
+		ISN_Singleton<IOSInAppPurchaseManager>.Instance.LoadStore();
 	}
 
 	public void InitGameCenter()
 	{
+		if (!GameCenterManager.IsInitialized && !tryConnection)
+		{
+			tryConnection = true;
+			GameCenterManager.OnAuthFinished += OnAuthFinished;
+			GameCenterManager.Init();
+		}
+		else
+		{
+			lockSend = false;
+		}
 	}
 
 	public void ShowLeaderBoards()
@@ -51,6 +65,12 @@ public class IOSPurchaseManager : MonoBehaviour
 
 	public void ReportScore(int Score)
 	{
+		if (!GameCenterManager.IsInitialized)
+		{
+			lockSend = true;
+		}
+		StartCoroutine(LockScoreSubmit(Score));
+		InitGameCenter();
 	}
 
 	private IEnumerator LockScoreSubmit(int Score)
@@ -72,10 +92,14 @@ public class IOSPurchaseManager : MonoBehaviour
 
 	public void TryPurchase(int ID)
 	{
+		ISN_Singleton<IOSInAppPurchaseManager>.Instance.BuyProduct(instance.CoinSKUS[ID]);
+		AnaliticsEvents.ClickPurchaseButton();
 	}
 
 	public void TryPurchaseSKU(string iSKU)
 	{
+		ISN_Singleton<IOSInAppPurchaseManager>.Instance.BuyProduct(iSKU);
+		AnaliticsEvents.ClickPurchaseButton();
 	}
 
 	private void DrawLabels()

@@ -187,6 +187,10 @@ public class InventoryManager : MonoBehaviour
         {
             ItemManager.instance.UseCoins(1);
             ItemManager.instance.AddLuck(1);
+            if (UpdateLuckEvent != null)
+            {
+                UpdateLuckEvent(Mathf.RoundToInt(ItemManager.instance.GetFixedLuck() * 100));
+            }
             LuckyParticles.SetActive(false);
             LuckyParticles.SetActive(true);
 
@@ -249,7 +253,7 @@ public class InventoryManager : MonoBehaviour
 
             itemManager.UseAndSaveGems(4);
             ForceClose();
-            if (Cat.maincat.currentState == CatState.walking)
+            if (Cat.maincat.currentState == eCatState.Shown)
             {
                 StartCoroutine(DisableBuyRandom());
                 Cat.maincat.TriggerCatSkinBought();

@@ -8,7 +8,7 @@ public class QuestionBox : MonoBehaviour
     public Action YesAction;
     public Action NoAction;
 
-    public void EnableBox( string Question, Action iYesAction, Action iNoAction )
+    public void EnableBox( string Question, Action iYesAction, Action iNoAction = null )
     {
         TextBox.text = Question;
         if( YesAction != null )

@@ -5,6 +5,11 @@ using UnityEngine;
 public class SoundManager : MonoBehaviour
 {
     public static SoundManager instance;
+
+    public static class SoundTypes
+    {
+        public const string CAT_NEW = "New cat";
+    }
     public List<AudioClip> Clips = new List<AudioClip>();
     Dictionary<string, AudioClip> ClipsPairs = new Dictionary<string, AudioClip>();
     Stack<AudioSource> Sources = new Stack<AudioSource>();

@@ -234,6 +234,7 @@ public class TutorialManager : MonoBehaviour
         RoomTutorialUI.SetActive(false);
         WaitCatTutorial.SetActive(true);
         Cat.maincat.CatSendedEvent -= CatSended;
+        StartCoroutine(RequestAfterDelay());
 
     }
 

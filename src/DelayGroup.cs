@@ -1,0 +1,5 @@
+public enum DelayGroup
+{
+    Tutorial,
+    Long
+}

@@ -1,0 +1,6 @@
+public enum DelayType
+{
+    Seconds,
+    Minutes,
+    Hours
+}

@@ -1,0 +1,5 @@
+public enum InventoryType
+{
+    items = 0,
+    cats = 1
+}

@@ -1,0 +1,5 @@
+public enum eCatState
+{
+    Hidden,
+    Shown
+}

@@ -1,0 +1,6 @@
+public enum eCurrency
+{
+    coins,
+    gems,
+    money
+}

@@ -1,0 +1,7 @@
+// Indexes SpriteManager.PopReward.
+public enum eRewardType
+{
+    coin,
+    gem,
+    nothing
+}

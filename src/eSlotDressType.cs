@@ -1,0 +1,7 @@
+public enum eSlotDressType
+{
+    hat,
+    glass,
+    dress,
+    tail
+}

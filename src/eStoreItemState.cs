@@ -1,0 +1,7 @@
+public enum eStoreItemState
+{
+    locked,
+    purchasable,
+    avaiable,
+    equipped
+}
