@@ -257,6 +257,7 @@ public class Cat : MonoBehaviour
     public void ForceCatReturn()
     {
         ReturnTime = DateTime.MinValue;
+        PlayerPrefs.DeleteKey("moneyforcollege.txt?tag=CatWantsFish");
     }
 
     public void SetSprite(Image CatUiImage)
@@ -1036,9 +1037,9 @@ public class Cat : MonoBehaviour
         TravelMenuUI.SetActive(false);
         ReturnTime = GetNewRandomReturnTime();
         CatDataManager.SaveReturnTime(ref ReturnTime);
+        AnaliticsEvents.SendCatLuckyTravel(Mathf.RoundToInt(ItemManager.instance.GetFixedLuck() * 100));
         ItemManager.instance.UseLuck();
         HideCat();
-        AnaliticsEvents.SendCatLuckyTravel(Mathf.RoundToInt(ItemManager.instance.GetFixedLuck() * 100));
         // 3 in 1000, a 0.3% gem chance per lucky trip.
         hasGem = UnityEngine.Random.Range(0, 1000) < 3 ? true : false;
 

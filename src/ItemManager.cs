@@ -286,6 +286,8 @@ public class ItemManager : MonoBehaviour {
         if(CoinsChanged != null) {
             CoinsChanged(Coins);
         }
+
+        SaveCoins();
     }
 
     public bool CanBuyWGems(int Price) {
