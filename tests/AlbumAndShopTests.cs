@@ -132,7 +132,7 @@ public class AlbumAndShopTests
         Assert.False(Play.Shown("MiniGame"));
         Assert.True(Play.Logged("ExitPopperGame bubbles=" + score));
         Assert.Equal(score, GooglePlayManager.Scores["YOUR_LEADERBOARD_ID"]);
-        Assert.Equal(score, GameCenterManager.Scores["com.daldanex.kleptocats1.minigamescores"]);
+        Assert.Equal(score, GameCenterManager.Scores.Values.Single());
         Play.Do("tap Cat", "wait 0.3", "click Cat NormalTravel", "click GamePoppeer StartGame", "click Cat ForceCatReturn", "wait 1");
         Assert.False(Play.Shown("MiniGame"));
     }

@@ -136,6 +136,7 @@ public class CatCareAndEconomyTests
         string fake = Sprite("FakeCat");
         Assert.True(Play.Shown("FakeCat") && fake != skin && Play.Shown("SceneCat_" + fake.Substring(5)));
         Play.Do("wait 2");
+        Assert.True(Play.Shown("NewCatBanner"));
         Assert.Equal(fake, Play.Get<Image>("NewCatImage").sprite.name);
         Play.Do("back", "click InventoryManager BuyRandomCatSkin");
         Assert.True(Play.Shown("Shop") && Play.Logged("OpenShop"));

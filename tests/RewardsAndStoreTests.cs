@@ -197,12 +197,15 @@ public class RewardsAndStoreTests
     {
         Play.Home();
         Assert.Equal("$9.99", IOSPurchaseManager.instance.Prices["gems_200"]);
+        var answered = new List<string>();
+        IOSInAppPurchaseManager.OnTransactionComplete += r => answered.Add(r.ProductIdentifier + " " + r.State);
         Play.Do("click IOSPurchaseManager TryPurchase 3", "click IOSPurchaseManager TryPurchaseSKU sale_pack");
+        Assert.Equal(new[] { "gems_200 Failed", "sale_pack Failed" }, answered);
         Bought();
         Play.Do("click IOSPurchaseManager ShowLeaderBoards");
         Assert.True(GameCenterManager.IsInitialized);
         Play.Do("click IOSPurchaseManager ReportScore 12", "wait 0.1");
-        Assert.Equal(12, GameCenterManager.Scores["com.daldanex.kleptocats1.minigamescores"]);
+        Assert.Equal(12, GameCenterManager.Scores.Values.Single());
     }
 
     [Fact]

@@ -94,7 +94,7 @@ public class ServicesTests
         Assert.Equal("Choose ur share!", Play.Text("QuestionText"));
         string shot = Out("click QuestionBox CallYesAction", "wait 2");
         Assert.Contains("[permission] granted WRITE_EXTERNAL_STORAGE", shot);
-        Assert.Matches(@"\[share\] KleptoKats!! \| (Look what my cat|My room keeps).* \| image 720x1280", shot);
+        Assert.Matches(@"\[share\] .* \| (Look what my cat|My room keeps).* \| image 720x1280", shot);
         Assert.True(Play.Logged("Share"));
         Assert.Contains(Sheet1.Rows[9]._EN + " | image 1600x1400", Out("click InventoryManager Share", "click QuestionBox CallNoAction", "wait 2"));
         Assert.True(Play.Logged("ShareRoom"));

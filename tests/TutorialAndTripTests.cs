@@ -44,6 +44,7 @@ public class TutorialAndTripTests
         Assert.False(CatShown);
         Assert.True(Play.Shown("WaitCatTutorial") && !Play.Shown("RoomTutorial"));
         Assert.Equal(5, Math.Round(PlayerPrefs.GetFloat("OriginalTimeLength")));
+        Assert.Contains("allow notifications", ServicesTests.Out("wait 2.1"));
         CallBack();
         Assert.True(CatShown && Play.Shown("CatReturnedTutorial") && !Play.Shown("WaitCatTutorial"));
         Assert.StartsWith("item_", Sprite("CatItem"));
@@ -138,6 +139,8 @@ public class TutorialAndTripTests
         Play.Do("click BellButton BuyCatReturn", "wait 1.5");
         Assert.True(CatShown);
         Assert.Equal(coins - 100, Play.Coins);
+        Play.Restart();
+        Assert.True(CatShown);
         Play.Home(coins: 99, trips: 7);
         Save(("FREEBELL", 1));
         Send();
