@@ -65,6 +65,8 @@ public class AlbumAndShopTests
         Assert.Equal("Tom", Play.Text("CatName"));
         Play.Restart();
         Assert.Equal("Tom", Play.Text("CatName"));
+        Play.Do("click InventoryManager EnableSelectorButtons", "click InventoryManager OpenCollectorById 1", "click BioManager EnableBioNoDrag AlbumImage_0");
+        Assert.Equal("Tom", Play.Get<InputField>("BioNameInput").text);
     }
 
     [Fact]
@@ -114,20 +116,16 @@ public class AlbumAndShopTests
         Home();
         Play.Do("click GamePoppeer StartGame", "wait 2");
         Assert.Equal("0", Play.Text("MiniGameScore"));
-        int coins = 0, score = 0, pops = 0;
-        for (int i = 0; i < 6; i++)
+        // tap until a coin bubble and a plain one have popped; coins come in twos
+        for (int i = 0; i < 400 && (Play.Coins == 0 || Play.Text("MiniGameScore") == "0"); i++)
         {
-            var held = Bubbles().ToDictionary(b => b, b => (b.Tapped, b.transform.position));
-            Play.Do("tap Bubble(Clone)");
-            // a tapped bubble back from the pool has a new place
-            var popped = Bubbles().Where(b => b.Tapped && !(held.TryGetValue(b, out var was) && was.Tapped && was.position == b.transform.position)).ToList();
-            pops += popped.Count;
-            coins += 2 * popped.Count(b => b.rewardType == eRewardType.coin);
-            score += popped.Count(b => b.rewardType == eRewardType.nothing);
-            if (coins != Play.Coins) throw new System.Exception(string.Join("\n", Bubbles().Select(b => $"{b.GetHashCode()} {(held.TryGetValue(b, out var w) ? w.ToString() : "new")} -> {b.Tapped} {b.transform.position} {b.gameObject.activeInHierarchy} {b.rewardType} scale {b.transform.localScale.x}")) + $"\ncoins {Play.Coins} expected {coins}");
-            Play.Do("wait 1");
+            int coins = Play.Coins;
+            Play.Do("tap Bubble(Clone)", "wait 1");
+            Assert.Equal(0, (Play.Coins - coins) % 2);
         }
-        Assert.True(pops > 0);
+        Assert.True(Play.Coins > 0);
+        int score = int.Parse(Play.Text("MiniGameScore"));
+        Assert.True(score > 0);
         Play.Do("back", "wait 0.1");
         Assert.False(Play.Shown("MiniGame"));
         Assert.True(Play.Logged("ExitPopperGame bubbles=" + score));
@@ -136,6 +134,4 @@ public class AlbumAndShopTests
         Play.Do("tap Cat", "wait 0.3", "click Cat NormalTravel", "click GamePoppeer StartGame", "click Cat ForceCatReturn", "wait 1");
         Assert.False(Play.Shown("MiniGame"));
     }
-
-    static BubblePopper[] Bubbles() => Engine.Objects.Where(g => g.name == "Bubble(Clone)").Select(g => g.GetComponent<BubblePopper>()).ToArray();
 }

@@ -39,14 +39,7 @@ public class RewardsAndStoreTests
         Play.Do("tap Cat", "wait 0.3", Send, "wait 1.5");
     }
 
-    static string Output(string command)
-    {
-        TextWriter console = Console.Out;
-        var text = new StringWriter();
-        Console.SetOut(text);
-        try { Play.Do(command); } finally { Console.SetOut(console); }
-        return text.ToString();
-    }
+    static void Prices() => Assert.Equal(new[] { "$0.99", "$1.99", "$4.99", "$9.99" }, new[] { 10, 25, 70, 200 }.Select(n => Play.Text("Price_gems_" + n)));
 
     static void Bought()
     {
@@ -153,7 +146,7 @@ public class RewardsAndStoreTests
         Assert.True(Play.Shown("RateUs"));
         Play.Do("click BannerManagger RemindLater", "click BannerManagger EnableRate");
         Assert.True(Play.Shown("RateUs"));
-        Assert.Contains("[rating] opens https://play.google.com/", Output("click BannerManagger Rate"));
+        Assert.Contains("[rating] opens https://play.google.com/", ServicesTests.Out("click BannerManagger Rate"));
         Assert.True(Play.Logged("RateUsGood"));
         Play.Do("click BannerManagger EnableRate");
         Assert.False(Play.Shown("RateUs"));
@@ -185,9 +178,9 @@ public class RewardsAndStoreTests
     [Fact]
     public void InAppPurchasesAndroid()
     {
-        Play.Home();
+        Boot(false, true);
         Play.Do("click InventoryManager EnableShop");
-        Assert.Equal(new[] { "$0.99", "$1.99", "$4.99", "$9.99" }, new[] { 10, 25, 70, 200 }.Select(n => Play.Text("Price_gems_" + n)));
+        Prices();
         Play.Do("click AndroidPurchaseManager TryPurchase 0", "click AndroidPurchaseManager TryPurchaseSKU sale_pack");
         Bought();
     }
@@ -195,8 +188,8 @@ public class RewardsAndStoreTests
     [Fact]
     public void InAppPurchasesAndGameCenterIOS()
     {
-        Play.Home();
-        Assert.Equal("$9.99", IOSPurchaseManager.instance.Prices["gems_200"]);
+        Boot(true, false);
+        Prices();
         var answered = new List<string>();
         IOSInAppPurchaseManager.OnTransactionComplete += r => answered.Add(r.ProductIdentifier + " " + r.State);
         Play.Do("click IOSPurchaseManager TryPurchase 3", "click IOSPurchaseManager TryPurchaseSKU sale_pack");
@@ -211,17 +204,17 @@ public class RewardsAndStoreTests
     [Fact]
     public void FailedStoreConnection()
     {
-        Play.Home();
-        StartWithStoreUnavailable();
+        Boot(true, true);
         Assert.All(new[] { 10, 25, 70, 200 }, n => Assert.Equal("", Play.Text("Price_gems_" + n)));
         Play.Do("click AndroidPurchaseManager TryPurchase 0", "click BannerManagger EnableSaleBanner", "wait 4");
         Assert.False(Play.Logged("ClickPurchaseButton"));
         Assert.False(Play.Shown("SaleBanner"));
     }
 
-    // Play.Start, with both stores' setup answers turned to failures before the game hears them.
-    static void StartWithStoreUnavailable()
+    // Play.Home, with a store's setup answer turned to a failure before the game hears it (a phone has one store).
+    static void Boot(bool androidFails, bool iosFails)
     {
+        Play.Home();
         Engine.Quit();
         Engine.Reset();
         foreach (var (field, value) in (List<(FieldInfo, object)>)typeof(Play).GetField("statics", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
@@ -230,12 +223,12 @@ public class RewardsAndStoreTests
             value?.GetType().GetMethod("Clear", Type.EmptyTypes)?.Invoke(value, null);
         }
         Scene.Build();
-        AndroidInAppPurchaseManager.ActionBillingSetupFinished += r =>
+        if (androidFails) AndroidInAppPurchaseManager.ActionBillingSetupFinished += r =>
         {
             r.response = BillingResult.BILLING_UNAVAILABLE;
             SA_Singleton<AndroidInAppPurchaseManager>.Instance.IsConnected = false;
         };
-        IOSInAppPurchaseManager.OnStoreKitInitComplete += r => r.Error = new ISN_Error(2, "no store");
+        if (iosFails) IOSInAppPurchaseManager.OnStoreKitInitComplete += r => r.Error = new ISN_Error(2, "no store");
         Engine.Frame();
     }
 
