@@ -155,21 +155,21 @@ public class RewardsAndStoreTests
     [Fact]
     public void BannerTripCounts()
     {
-        foreach (var (trips, coins, buyCat, sale) in new[] { (11, 1000, true, false), (11, 999, false, false), (12, 1000, false, false), (19, 0, false, true), (20, 0, false, false) })
+        foreach (var (trips, coins, buyCat, sale) in new[] { (8, 1000, true, false), (8, 999, false, false), (2, 1000, false, false), (9, 1000, false, false), (19, 0, false, true), (20, 0, false, false) })
         {
             SendCat(trips, coins);
             Play.Do("click Cat ForceCatReturn", "wait 1", "tap Cat", "wait 4");
             Assert.Equal((buyCat, sale), (Play.Shown("BuyCatBanner"), Play.Shown("SaleBanner")));
             if (sale) Assert.Equal("$2.99", Play.Text("SalePrice"));
         }
-        foreach (var (trips, rate) in new[] { (6, false), (13, false), (12, true) })
+        foreach (var (trips, rate) in new[] { (6, false), (15, false), (12, true) })
         {
             SendCat(trips);
             Assert.Equal((rate, trips > 6), (Play.Shown("RateUs"), AdBanner));
         }
         Play.Do("click BannerManagger DontRate");
         Assert.True(Play.Logged("RateUsBad"));
-        PlayerPrefs.SetInt("moneyforcollege.txt?tag=TheftTimes", 17);
+        PlayerPrefs.SetInt("moneyforcollege.txt?tag=TheftTimes", 18);
         Play.Restart();
         Play.Do("tap Cat", "wait 0.3", Send);
         Assert.False(Play.Shown("RateUs"));
