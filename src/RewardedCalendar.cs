@@ -15,11 +15,11 @@ public class RewardedCalendar : MonoBehaviour
         {
             if (_lastDateTime == DateTime.MinValue && PlayerPrefs.HasKey("LastRewardLogin"))
             {
-                _lastDateTime = DateTime.Parse(PlayerPrefs.GetString("LastRewardLogin"), CultureInfo.CurrentCulture, DateTimeStyles.AssumeUniversal);
+                _lastDateTime = DateTime.Parse(PlayerPrefs.GetString("LastRewardLogin"), CultureInfo.CurrentCulture, DateTimeStyles.AssumeLocal);
             }
             else if (PlayerPrefs.HasKey("LastRewardLogin"))
             {
-                _lastDateTime = DateTime.Parse(PlayerPrefs.GetString("LastRewardLogin"), CultureInfo.CurrentCulture, DateTimeStyles.AssumeUniversal);
+                _lastDateTime = DateTime.Parse(PlayerPrefs.GetString("LastRewardLogin"), CultureInfo.CurrentCulture, DateTimeStyles.AssumeLocal);
             }
             return _lastDateTime;
         }
@@ -66,7 +66,7 @@ public class RewardedCalendar : MonoBehaviour
                 gridObjects = GridTwo.GetComponentsInChildren<GridObject>();
                 for (var i = 0; i < gridObjects.Length; i++)
                 {
-                    if (i <= CurrentChainDay-16)
+                    if (i <= Temp-16)
                         gridObjects[i].StampImage.enabled = true;
                     else
                         gridObjects[i].StampImage.enabled = false;
@@ -115,7 +115,7 @@ public class RewardedCalendar : MonoBehaviour
                 PlayerPrefs.SetInt("ChainDay", 0);
                 CurrentChainDay = 0;
                 PlayerPrefs.SetString("LastRewardLogin", new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, 0, 0, 0).ToString());
-                _lastDateTime = DateTime.Parse(PlayerPrefs.GetString("LastRewardLogin"), CultureInfo.CurrentCulture, DateTimeStyles.AssumeUniversal);
+                _lastDateTime = DateTime.Parse(PlayerPrefs.GetString("LastRewardLogin"), CultureInfo.CurrentCulture, DateTimeStyles.AssumeLocal);
                 GridOne.SetActive(true);
                 return;
             }

@@ -84,6 +84,28 @@ public class RewardsAndStoreTests
         PlayerPrefs.SetString("LastRewardLogin", DateTime.Today.AddDays(-1).ToString());
         Play.Do("resume", "wait 5");
         Assert.Equal((30, 4), (Play.Coins, ChainDay));
+        LastLogin(20, 0);
+        Play.Do("click RewardedCalendar ShowCalendar");
+        Assert.True(Stamped(20));
+    }
+
+    [Fact]
+    public void CalendarDaysInAnotherTimeZone()
+    {
+        string zone = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", "Pacific/Kiritimati");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            Play.Home();
+            LastLogin(0, 1);
+            Assert.Equal(1, ChainDay);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
+        }
     }
 
     [Fact]
