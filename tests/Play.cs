@@ -20,8 +20,9 @@ static class Play
         .Select(f => (f, f.GetValue(null)))
         .ToList();
 
-    // Starts the game on a new save, or on the given one as a restart does.
-    public static void Start(string dir = null)
+    // Starts the game on a new save, or on the given one as a restart does; `beforeFirstFrame` runs
+    // once the scene is built, before any of its Starts.
+    public static void Start(string dir = null, Action beforeFirstFrame = null)
     {
         Application.persistentDataPath = dir ?? Directory.CreateTempSubdirectory("game").FullName;
         Engine.Reset();
@@ -31,6 +32,7 @@ static class Play
             value?.GetType().GetMethod("Clear", Type.EmptyTypes)?.Invoke(value, null);
         }
         Scene.Build();
+        beforeFirstFrame?.Invoke();
         Engine.Frame();
     }
 
@@ -46,11 +48,11 @@ static class Play
         Restart();
     }
 
-    public static void Restart()
+    public static void Restart(Action beforeFirstFrame = null)
     {
         string dir = Application.persistentDataPath;
         Engine.Quit();
-        Start(dir);
+        Start(dir, beforeFirstFrame);
     }
 
     public static void Do(params string[] commands)

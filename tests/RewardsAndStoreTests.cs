@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.UI;
@@ -237,21 +236,15 @@ public class RewardsAndStoreTests
     static void Boot(bool androidFails, bool iosFails)
     {
         Play.Home();
-        Engine.Quit();
-        Engine.Reset();
-        foreach (var (field, value) in (List<(FieldInfo, object)>)typeof(Play).GetField("statics", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
+        Play.Restart(() =>
         {
-            if (!field.IsInitOnly) field.SetValue(null, value);
-            value?.GetType().GetMethod("Clear", Type.EmptyTypes)?.Invoke(value, null);
-        }
-        Scene.Build();
-        if (androidFails) AndroidInAppPurchaseManager.ActionBillingSetupFinished += r =>
-        {
-            r.response = BillingResult.BILLING_UNAVAILABLE;
-            SA_Singleton<AndroidInAppPurchaseManager>.Instance.IsConnected = false;
-        };
-        if (iosFails) IOSInAppPurchaseManager.OnStoreKitInitComplete += r => r.Error = new ISN_Error(2, "no store");
-        Engine.Frame();
+            if (androidFails) AndroidInAppPurchaseManager.ActionBillingSetupFinished += r =>
+            {
+                r.response = BillingResult.BILLING_UNAVAILABLE;
+                SA_Singleton<AndroidInAppPurchaseManager>.Instance.IsConnected = false;
+            };
+            if (iosFails) IOSInAppPurchaseManager.OnStoreKitInitComplete += r => r.Error = new ISN_Error(2, "no store");
+        });
     }
 
     [Fact]

@@ -36,16 +36,6 @@ public class ServicesTests
         GooglePlayConnection.ActionConnectionResultReceived += h;
     }
 
-    // A restart whose sign-in at start answers `code`: Play.Restart without its statics reset, the first frame held back.
-    static void RestartSignIn(GP_ConnectionResultCode code)
-    {
-        Engine.Quit();
-        Engine.Reset();
-        Scene.Build();
-        SignInAnswers(code);
-        Engine.Frame();
-    }
-
     [Fact]
     public void Leaderboards()
     {
@@ -64,9 +54,9 @@ public class ServicesTests
         GooglePlayConnection.Instance.IsConnected = false;
         Play.Do("click InitPlayServicesButton TapPlayButton");
         Assert.False(PlayerPrefs.HasKey("LockPlayService"));
-        RestartSignIn(GP_ConnectionResultCode.NETWORK_ERROR);
+        Play.Restart(() => SignInAnswers(GP_ConnectionResultCode.NETWORK_ERROR));
         Assert.False(PlayerPrefs.HasKey("LockPlayService"));
-        RestartSignIn(GP_ConnectionResultCode.CANCELED);
+        Play.Restart(() => SignInAnswers(GP_ConnectionResultCode.CANCELED));
         Assert.Equal(1, PlayerPrefs.GetInt("LockPlayService"));
         Play.Restart();
         Play.Do("click AndroidPurchaseManager ReportScore 7", "wait 0.1");
