@@ -75,6 +75,7 @@ public static class Program
             switch (w[0])
             {
                 case "click": Click(w[1], w[2], w.Length > 3 ? w[3] : null); break;
+                case "set": Set(Get(w[1]), w[2], w[3]); break;
                 case "type": Type(Get(w[1]), line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).ElementAtOrDefault(2) ?? ""); break;
                 case "tap": Touch(Get(w[1]), 0, 0, 0, 1); break;
                 case "hold": Touch(Get(w[1]), 0, 0, 0, Secs(w[2]) / Engine.FrameStep); break;
@@ -138,10 +139,12 @@ public static class Program
             Console.WriteLine(objectName + " is " + (g.activeInHierarchy ? "not interactable" : "not shown"));
             return;
         }
-        var targets = new List<object>();
-        foreach (System.Type t in typeof(Cat).Assembly.GetTypes())
-            if (typeof(Component).IsAssignableFrom(t) && g.GetComponent(t) is Component c && !targets.Contains(c)) targets.Add(c);
-        targets.Add(g);
+        if (arg != null && Scene.Find(arg)?.GetComponent<Graphic>() is Graphic pressed && !pressed.raycastTarget)
+        {
+            Console.WriteLine(arg + " is not pressable");
+            return;
+        }
+        var targets = new List<object>(Components(g)) { g };
         foreach (object target in targets)
             foreach (MethodInfo m in target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
             {
@@ -156,6 +159,26 @@ public static class Program
                 return;
             }
         Console.WriteLine("error: no method " + method + (arg == null ? "()" : "(" + arg + ")") + " on " + objectName);
+    }
+
+    static List<Component> Components(GameObject g)
+    {
+        var found = new List<Component>();
+        foreach (System.Type t in typeof(Cat).Assembly.GetTypes())
+            if (typeof(Component).IsAssignableFrom(t) && g.GetComponent(t) is Component c && !found.Contains(c)) found.Add(c);
+        return found;
+    }
+
+    // Sets a public field of a component on the object, as the inspector does.
+    static void Set(GameObject g, string field, string value)
+    {
+        foreach (Component c in Components(g))
+            if (c.GetType().GetField(field) is FieldInfo f)
+            {
+                f.SetValue(c, Convert(value, f.FieldType) ?? throw new ArgumentException("bad value " + value + " for " + field));
+                return;
+            }
+        Console.WriteLine("error: no field " + field + " on " + g.name);
     }
 
     static object Convert(string arg, System.Type type)
@@ -199,6 +222,7 @@ public static class Program
         if (animator != null && animator.GetBool("isHidden")) sb.Append(" hidden");
         Button button = g.GetComponent<Button>();
         if (button != null) sb.Append(button.interactable ? " interactable" : " not interactable");
+        if (Math.Abs(t.localScale.x - 1) > 0.001f) sb.Append(" scale ").Append(t.localScale.x.ToString("0.##", CultureInfo.InvariantCulture));
         if (g.GetComponent<Camera>() != null) sb.Append(" at ").Append(Pos(t.position));
         sb.Append('\n');
         for (int i = 0; i < t.childCount; i++) Describe(t.GetChild(i), depth + 1, sb);

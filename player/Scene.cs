@@ -262,7 +262,9 @@ public static class Scene
         for (int i = 0; i < 4; i++) prices[i] = Txt("Price_" + skus[i], Img("Buy_" + skus[i], im.Shop.transform, 360, 860 - 120 * i, 300, 100, "gem_pack").transform, 360, 860 - 120 * i);
         im.Settings = Panel("Settings");
         im.Settings.AddComponent<PlayFX>();
-        Img("OnClickSendToWeb", im.Settings.transform, 360, 500, 200, 80, "web").gameObject.AddComponent<OnClickSendToWeb>();
+        GameObject web = Img("OnClickSendToWeb", im.Settings.transform, 360, 500, 200, 80, "web").gameObject;
+        web.AddComponent<Button>();
+        web.AddComponent<OnClickSendToWeb>();
         im.HandTutorialText = Txt("PetTutorial", canvas, 360, 1000, "", false).gameObject;
         im.FoodTutorialText = Txt("FoodTutorial", canvas, 360, 1000, "", false).gameObject;
         im.GameOverBanner = Img("GameOverBanner", canvas, 360, 900, 500, 200, "banner_complete", false).gameObject;
@@ -310,6 +312,7 @@ public static class Scene
         im.PositionCatBubbles = new[] { Img("CatPageBubble_0", im.CatBubblesNode.transform, 340, 420, 16, 16, "dot"), Img("CatPageBubble_1", im.CatBubblesNode.transform, 380, 420, 16, 16, "dot") };
 
         QuestionBox qb = Img("QuestionBox", canvas, 360, 640, 500, 300, "panel", false).gameObject.AddComponent<QuestionBox>();
+        qb.gameObject.AddComponent<Button>();
         qb.TextBox = Txt("QuestionText", qb.transform, 360, 700);
         im.questionBox = qb;
         BioManager bio = Panel("BioManager").AddComponent<BioManager>();
@@ -448,7 +451,7 @@ public static class Scene
     static GameObject Trigger(TutorialManager tut, string name, Transform parent, float x, float y, int count)
     {
         GameObject b = Img(name, parent, x, y, 100, 100, name.ToLower()).gameObject;
-        Img(name + "_New", b.transform, x + 40, y + 40, 30, 30, "new");
+        Img(name + "_New", b.transform, x + 40, y + 40, 30, 30, "new", false);
         tut.CountTriggerPairs.Add(new CountTriggerPair { lObject = b, TriggerCount = count });
         return b;
     }
@@ -468,6 +471,7 @@ public static class Scene
     static StoreItem StoreSlot()
     {
         GameObject s = Ui("StoreItem", prefabs, 0, 0, 150, 150);
+        s.AddComponent<Button>();
         StoreItem item = s.AddComponent<StoreItem>();
         item.ImageBackground = s.AddComponent<Image>();
         item.StoreImage = Img("StoreImage", s.transform, 0, 10, 100, 100);

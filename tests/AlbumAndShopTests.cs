@@ -50,6 +50,8 @@ public class AlbumAndShopTests
         Assert.Equal("Biscuit", Play.Text("CatName"));
         Assert.True(Play.Shown("SceneCat_1"));
         Assert.False(Play.Shown("SceneCat_4"));
+        Play.Do("click Cat SetSprite AlbumImage_2", "wait 1.5");
+        Assert.Equal("skin_4", Spr("Cat"));
         Play.Restart();
         Assert.Equal("skin_4", Spr("Cat"));
     }

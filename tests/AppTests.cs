@@ -90,6 +90,7 @@ public class AppTests
         PlayerPrefs.SetInt("moneyforcollege.txt?tag=TheftTimes", 7);
         Play.Restart();
         Assert.True(Play.Shown("BellButton"));
+        Assert.False(Play.Shown("MiniGameButton_New"));
         Trip();
         int coins = Play.Coins;
         Assert.False(Play.Shown("BoutiqueTutorial"));
@@ -120,8 +121,7 @@ public class AppTests
             int n = i + 1;
             Assert.Equal(("SceneCat_" + n, "skin_" + n, "a" + n, "b" + n), (c.name, c.portraitSprite.name, c.Idle1.name, c.Idle2.name));
         }
-        Play.Get<GenerateShopItems>("GenerateShopItems").once = true;
-        Play.Do("wait 0.02");
+        Play.Do("set GenerateShopItems once true", "wait 0.02");
         List<DressPair> tails = CatDressManager.instance.TailItems;
         Assert.Equal(new[] { "0|shop8", "1|shop7" }, tails.Select(t => t.Name + "|" + t.ShopSprite.name));
     }
