@@ -90,6 +90,8 @@ public static class Scene
 
     static GameObject Panel(string name, bool active = false) => Img(name, canvas, 360, 640, 600, 900, "panel", active).gameObject;
 
+    static GameObject Tutorial(string name) => Img(name, canvas, 360, 900, 400, 100, "tutorial", false).gameObject;
+
     static AudioClip Clip(string name, float length) => new AudioClip(name, length);
 
     public static void Build()
@@ -239,15 +241,15 @@ public static class Scene
         tut.StopButton = Img("StopButton", canvas, 360, 200, 200, 80, "stop", false).gameObject;
         tut.ConfirmButton = Img("ConfirmButton", canvas, 250, 200, 200, 80, "confirm", false).gameObject;
         tut.RerrollCatSkins = Img("RerollButton", canvas, 470, 200, 200, 80, "reroll", false).gameObject;
-        tut.LastChance = Img("LastChance", canvas, 360, 900, 400, 100, "tutorial", false).gameObject;
-        tut.RoomTutorialUI = Img("RoomTutorial", canvas, 360, 900, 400, 100, "tutorial", false).gameObject;
-        tut.WaitCatTutorial = Img("WaitCatTutorial", canvas, 360, 900, 400, 100, "tutorial", false).gameObject;
-        tut.CatReturnedUI = Img("CatReturnedTutorial", canvas, 360, 900, 400, 100, "tutorial", false).gameObject;
-        tut.UnlockMoreCatsUI = Img("UnlockMoreCats", canvas, 360, 900, 400, 100, "tutorial", false).gameObject;
-        tut.MoodTutorialWindow = Img("MoodTutorial", canvas, 360, 900, 400, 100, "tutorial", false).gameObject;
-        tut.BoutiqueTutorialWindow = Img("BoutiqueTutorial", canvas, 360, 900, 400, 100, "tutorial", false).gameObject;
-        tut.LastDialogueUI = Img("LastDialogue", canvas, 360, 900, 400, 100, "tutorial", false).gameObject;
-        tut.BuyCatTutorial = Img("BuyCatTutorial", canvas, 360, 900, 400, 100, "tutorial", false).gameObject;
+        tut.LastChance = Tutorial("LastChance");
+        tut.RoomTutorialUI = Tutorial("RoomTutorial");
+        tut.WaitCatTutorial = Tutorial("WaitCatTutorial");
+        tut.CatReturnedUI = Tutorial("CatReturnedTutorial");
+        tut.UnlockMoreCatsUI = Tutorial("UnlockMoreCats");
+        tut.MoodTutorialWindow = Tutorial("MoodTutorial");
+        tut.BoutiqueTutorialWindow = Tutorial("BoutiqueTutorial");
+        tut.LastDialogueUI = Tutorial("LastDialogue");
+        tut.BuyCatTutorial = Tutorial("BuyCatTutorial");
 
         im.GameUI = gameUI;
         im.Hand = hand;
@@ -412,7 +414,7 @@ public static class Scene
         cal.Border = Img("CalendarBorder", cal.DailyRewardNode.transform, 0, 0, 120, 160, "border", false).gameObject;
 
         GoldenCatManager gold = Add<GoldenCatManager>("GoldenCatManager");
-        gold.GoldCatTutorial = Img("GoldCatTutorial", canvas, 360, 900, 400, 100, "tutorial", false).gameObject;
+        gold.GoldCatTutorial = Tutorial("GoldCatTutorial");
         gold.GoldenCats = new GameObject[2];
         for (int i = 0; i < 2; i++)
         {
