@@ -41,7 +41,7 @@ public class AndroidPurchaseManager : MonoBehaviour
             GooglePlayConnection.ActionConnectionResultReceived += ActionConnectionResultReceived;
             SA_Singleton<GooglePlayConnection>.Instance.Connect();
         }
-        else
+        else if (!tryConnection)
         {
             lockSend = false;
         }

@@ -33,6 +33,7 @@ public class BubblePopper : MonoBehaviour
         mAnimator.ResetTrigger("Pop");
         mAnimator.ResetTrigger("SelfPop");
         Tapped = false;
+        GetComponent<Image>().raycastTarget = true;
         gameObject.SetActive(true);
         RewardSprite.sprite = SpriteManager.instance.PopReward[(int)rewardType];
 
@@ -112,7 +113,9 @@ public class BubblePopper : MonoBehaviour
         StopAllCoroutines();
 
         GamePoppeer.instance.GameEnded -= ForceDisable;
-        GamePoppeer.instance.ReturnPopper(this);
+        // A bubble already back in the pool is not pushed again.
+        if (gameObject.activeSelf)
+            GamePoppeer.instance.ReturnPopper(this);
         gameObject.SetActive(false);
     }
 }

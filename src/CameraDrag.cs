@@ -37,14 +37,14 @@ public class CameraDrag : MonoBehaviour
         if(locked)
         {
             item.gameObject.SetActive(true);
-            StartCoroutine(DelayedCatItemTap());
+            ItemManager.instance.StartCoroutine(DelayedCatItemTap());
             return;
         }
 
         if(ItemManager.instance.UnlockedItems.Contains(item.ID))
         {
             ItemManager.instance.TriggerDuplicatedItem();
-            StartCoroutine(DelayedCatItemTap());
+            ItemManager.instance.StartCoroutine(DelayedCatItemTap());
         }
         else
         {

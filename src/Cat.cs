@@ -117,11 +117,9 @@ public class Cat : MonoBehaviour
 
         mAnimator = GetComponent<Animator>();
 
-        UpdateCatState();
-
         StartCoroutine(NotifyCountWhenread());
 
-        while (SpriteManager.instance == null && ItemManager.instance == null)
+        while (SpriteManager.instance == null || ItemManager.instance == null)
             yield return null;
 
         SpriteName = CatDataManager.GetSavedSkinId();
@@ -136,6 +134,7 @@ public class Cat : MonoBehaviour
             mRenderer.sprite = SpriteManager.instance.GetCatSpriteByID(SpriteName);
             StartCoroutine(NotifyNameWhenReady());
         }
+        UpdateCatState();
         mAnimator.SetBool("DataLoaded", true);
 
     }
@@ -1014,6 +1013,7 @@ public class Cat : MonoBehaviour
         }
         // 2 in 1000, a 0.2% gem chance per normal trip.
         hasGem = UnityEngine.Random.Range(0, 1000) < 2 ? true : false;
+        CatDataManager.SaveHadGem(hasGem);
         mAnimator.SetTrigger("ResetLogic");
     }
 
@@ -1037,11 +1037,13 @@ public class Cat : MonoBehaviour
         TravelMenuUI.SetActive(false);
         ReturnTime = GetNewRandomReturnTime();
         CatDataManager.SaveReturnTime(ref ReturnTime);
+        SaveOriginalLenght();
         AnaliticsEvents.SendCatLuckyTravel(Mathf.RoundToInt(ItemManager.instance.GetFixedLuck() * 100));
         ItemManager.instance.UseLuck();
         HideCat();
         // 3 in 1000, a 0.3% gem chance per lucky trip.
         hasGem = UnityEngine.Random.Range(0, 1000) < 3 ? true : false;
+        CatDataManager.SaveHadGem(hasGem);
 
         ItemManager.instance.StartRandomItem(true);
         isKleptoing = true;

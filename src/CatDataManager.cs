@@ -6,9 +6,18 @@ public static class CatDataManager  {
 	public static DateTime LoadReturnDate() {
 		DateTime result = DateTime.MinValue;
 		if(PlayerPrefs.HasKey("moneyforcollege.txt?tag=CatWantsFish")){
-			result = DateTime.Parse(PlayerPrefs.GetString("moneyforcollege.txt?tag=CatWantsFish"), CultureInfo.CurrentCulture, DateTimeStyles.AssumeLocal);
+			result = ParseSavedDate(PlayerPrefs.GetString("moneyforcollege.txt?tag=CatWantsFish"));
 		}
 		return result;
+	}
+	// Dates are saved in the invariant round-trip form, so a change of the phone's culture still
+	// reads them; a date saved before in the phone's own culture is read in that culture.
+	public static DateTime ParseSavedDate(string iDate) {
+		DateTime result;
+		if(DateTime.TryParseExact(iDate, "o", CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal, out result)){
+			return result;
+		}
+		return DateTime.Parse(iDate, CultureInfo.CurrentCulture, DateTimeStyles.AssumeLocal);
 	}
 	public static int GetSavedTheftCount() {
 		if(PlayerPrefs.HasKey("moneyforcollege.txt?tag=TheftTimes")){
@@ -52,7 +61,7 @@ public static class CatDataManager  {
 	}
 	public static void SaveReturnTime(ref DateTime iDate) {
 		if(PlayerPrefs.HasKey("LastTutorialPath") && iDate != DateTime.MinValue){
-			PlayerPrefs.SetString("moneyforcollege.txt?tag=CatWantsFish", iDate.ToString());
+			PlayerPrefs.SetString("moneyforcollege.txt?tag=CatWantsFish", iDate.ToString("o", CultureInfo.InvariantCulture));
 			PlayerPrefs.Save();
 		}
 	}

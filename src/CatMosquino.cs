@@ -94,7 +94,7 @@ public class CatMosquino : MonoBehaviour {
 			current = i;
 		}
 		if(content.childCount > 9 && resetPosition){
-			int rows = Mathf.FloorToInt((current - 9) / 3);
+			int rows = Mathf.Max(0, Mathf.FloorToInt((current - 9) / 3));
 			Debug.Log(content.name + "+: " + rows + " , " + (40 + (90 * rows)));
 			content.anchoredPosition = Vector2.zero;
 			content.sizeDelta = new Vector2(content.sizeDelta.x, (40 + (90 * rows)));

@@ -41,7 +41,7 @@ public class GamePoppeer : MonoBehaviour {
 	
 	#region Monobehaviour
 	void Update() {
-		if(OnGame && Input.GetMouseButtonDown(0)||Input.GetMouseButtonUp(0) || Input.touchCount > 0)
+		if(OnGame && (Input.GetMouseButtonDown(0)||Input.GetMouseButtonUp(0) || Input.touchCount > 0))
 			CheckBubbleInput();
 	}
 	

@@ -26,7 +26,7 @@ public class GoldenCatManager : MonoBehaviour
 		int num = 0;
 		if (PlayerPrefs.HasKey("LastGoldDate"))
 		{
-			DateTime dateTime = DateTime.Parse(PlayerPrefs.GetString("LastGoldDate"), CultureInfo.CurrentCulture, DateTimeStyles.AssumeLocal);
+			DateTime dateTime = CatDataManager.ParseSavedDate(PlayerPrefs.GetString("LastGoldDate"));
 			TimeSpan timeSpan = DateTime.Now - dateTime;
 			num += (int)timeSpan.TotalHours;
 			Debug.Log(num);
@@ -50,7 +50,7 @@ public class GoldenCatManager : MonoBehaviour
 
 	public void UpdateTime()
 	{
-		PlayerPrefs.SetString("LastGoldDate", DateTime.Now.ToString());
+		PlayerPrefs.SetString("LastGoldDate", DateTime.Now.ToString("o", CultureInfo.InvariantCulture));
 		CanEnabled = false;
 	}
 
@@ -65,7 +65,7 @@ public class GoldenCatManager : MonoBehaviour
 			int num = 0;
 			if (PlayerPrefs.HasKey("LastGoldDate"))
 			{
-				DateTime dateTime = DateTime.Parse(PlayerPrefs.GetString("LastGoldDate"), CultureInfo.CurrentCulture, DateTimeStyles.AssumeLocal);
+				DateTime dateTime = CatDataManager.ParseSavedDate(PlayerPrefs.GetString("LastGoldDate"));
 				TimeSpan timeSpan = DateTime.Now - dateTime;
 				num += (int)timeSpan.TotalHours;
 				Debug.Log(num);
@@ -79,6 +79,7 @@ public class GoldenCatManager : MonoBehaviour
 				if (!PlayerPrefs.HasKey("GoldTutorial"))
 				{
 					GoldCatTutorial.SetActive(true);
+					AnaliticsEvents.FirstGoldenCat();
 					PlayerPrefs.SetInt("GoldTutorial", 1);
 				}
 				CanEnabled = true;

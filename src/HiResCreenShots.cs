@@ -22,6 +22,8 @@ public class HiResCreenShots : MonoBehaviour
 
 	private bool hasWritePermission;
 
+	private bool permissionAnswered;
+
 	private void Start()
 	{
 		camOV = GetComponent<Camera>();
@@ -48,6 +50,7 @@ public class HiResCreenShots : MonoBehaviour
 				hasWritePermission = true;
 			}
 		}
+		permissionAnswered = true;
 	}
 
 	public IEnumerator TakeScreenShot()
@@ -57,11 +60,18 @@ public class HiResCreenShots : MonoBehaviour
 		hasWritePermission = PermissionsManager.IsPermissionGranted(AN_ManifestPermission.WRITE_EXTERNAL_STORAGE);
 		if (!hasWritePermission)
 		{
+			permissionAnswered = false;
 			PermissionsManager.ActionPermissionsRequestCompleted += HandleActionPermissionsRequestCompleted;
 			SA_Singleton<PermissionsManager>.Instance.RequestPermissions(AN_ManifestPermission.WRITE_EXTERNAL_STORAGE, AN_ManifestPermission.READ_EXTERNAL_STORAGE);
-			while (!hasWritePermission)
+			while (!permissionAnswered)
 			{
 				yield return null;
+			}
+			if (!hasWritePermission)
+			{
+				Flash.gameObject.SetActive(value: false);
+				base.gameObject.SetActive(value: false);
+				yield break;
 			}
 		}
 		if (OriginalCatVector == Vector3.zero)
@@ -83,9 +93,10 @@ public class HiResCreenShots : MonoBehaviour
 		OriginalCatVector = Vector3.zero;
 		byte[] bytes = texture2D.EncodeToPNG();
 		string filename = fileName(Convert.ToInt32(texture2D.width), Convert.ToInt32(texture2D.height));
-		path = Application.persistentDataPath + filename;
+		path = Application.persistentDataPath + "/" + filename;
 		string textOnRow = LocalizeText.GetTextOnRow(Google2u.Sheet1.rowIds.Sharing_Text_1);
 		AndroidSocialGate.StartShareIntent("KleptoKats!!", textOnRow, texture2D, string.Empty);
+		Destroy(texture2D);
 		while (Flash.color.a > 0f)
 		{
 			Flash.color = new Color(1f, 1f, 1f, Flash.color.a - 0.05f);

@@ -694,6 +694,7 @@ public class InventoryManager : MonoBehaviour
         // If we don't have write permission, make the permission request!
         if (!hasWritePermission)
         {
+            Continue = false;
             PermissionsManager.ActionPermissionsRequestCompleted += HandleActionPermissionsRequestCompleted;
             PermissionsManager.Instance.RequestPermissions(AN_ManifestPermission.WRITE_EXTERNAL_STORAGE);
 
@@ -746,6 +747,7 @@ public class InventoryManager : MonoBehaviour
 
 
             AndroidSocialGate.StartShareIntent("KleptoKats!!", ShareMessage, tex, "");
+            Destroy(tex);
         }
         if (NewCatShareEnabled)
         {

@@ -43,10 +43,10 @@ public class InventoryScrollChunk : MonoBehaviour {
     IEnumerator LockedNumerator;
     
     void Awake() {
-        MaxPage = SpriteManager.instance.CatSkins.Count / 9;
+        MaxPage = (SpriteManager.instance.CatSkins.Count + 8) / 9 - 1;
         MaxPair = MaxPage % 2 == 0 ? true : false;
 
-        MaxItemPage = ItemManager.instance.IDSAtGame.Count / 9 - 1;
+        MaxItemPage = (ItemManager.instance.IDSAtGame.Count + 8) / 9 - 1;
         MaxItemPair = MaxItemPage % 2 == 0 ? true : false;
 
         lTransform = GetComponent<RectTransform>();

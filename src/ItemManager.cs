@@ -406,7 +406,7 @@ public class ItemManager : MonoBehaviour {
         IDSAtGame.Sort();
         if(PlayerPrefs.HasKey("LastId")) {
             lastItemID = PlayerPrefs.GetInt("IDPOP");
-            lastItem = RoomItems[IDSAtGame[PlayerPrefs.GetInt("LastId") - 1]];
+            lastItem = RoomItems[PlayerPrefs.GetInt("LastId")];
         }
         else {
             Debug.Log("WTF");
@@ -520,7 +520,7 @@ public class ItemManager : MonoBehaviour {
             if(UnlockedItems != null) {
                 if(UnlockedItems.Count > 0) {
                     if(Random.Range(1, MaxHappyLevel) < 15) {
-                        int lockedIndex = Random.Range(0, UnlockedItems.Count);
+                        int lockedIndex = Random.Range(0, LockedItems.Count);
                         int oi = 0;
                         foreach(int key in LockedItems) {
                             if(lockedIndex == oi) {

@@ -15,11 +15,11 @@ public class RewardedCalendar : MonoBehaviour
         {
             if (_lastDateTime == DateTime.MinValue && PlayerPrefs.HasKey("LastRewardLogin"))
             {
-                _lastDateTime = DateTime.Parse(PlayerPrefs.GetString("LastRewardLogin"), CultureInfo.CurrentCulture, DateTimeStyles.AssumeLocal);
+                _lastDateTime = CatDataManager.ParseSavedDate(PlayerPrefs.GetString("LastRewardLogin"));
             }
             else if (PlayerPrefs.HasKey("LastRewardLogin"))
             {
-                _lastDateTime = DateTime.Parse(PlayerPrefs.GetString("LastRewardLogin"), CultureInfo.CurrentCulture, DateTimeStyles.AssumeLocal);
+                _lastDateTime = CatDataManager.ParseSavedDate(PlayerPrefs.GetString("LastRewardLogin"));
             }
             return _lastDateTime;
         }
@@ -114,8 +114,8 @@ public class RewardedCalendar : MonoBehaviour
             {
                 PlayerPrefs.SetInt("ChainDay", 0);
                 CurrentChainDay = 0;
-                PlayerPrefs.SetString("LastRewardLogin", new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, 0, 0, 0).ToString());
-                _lastDateTime = DateTime.Parse(PlayerPrefs.GetString("LastRewardLogin"), CultureInfo.CurrentCulture, DateTimeStyles.AssumeLocal);
+                PlayerPrefs.SetString("LastRewardLogin", new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, 0, 0, 0).ToString("o", CultureInfo.InvariantCulture));
+                _lastDateTime = CatDataManager.ParseSavedDate(PlayerPrefs.GetString("LastRewardLogin"));
                 GridOne.SetActive(true);
                 return;
             }
@@ -133,7 +133,7 @@ public class RewardedCalendar : MonoBehaviour
                 {
                     CheckLocked = true;
                     CanExit = false;
-                    PlayerPrefs.SetString("LastRewardLogin", new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, 0, 0, 0).ToString());
+                    PlayerPrefs.SetString("LastRewardLogin", new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, 0, 0, 0).ToString("o", CultureInfo.InvariantCulture));
                     CurrentChainDay = PlayerPrefs.GetInt("ChainDay") + 1;
                     if (CurrentChainDay >= 30)
                     {
@@ -149,6 +149,9 @@ public class RewardedCalendar : MonoBehaviour
             }
             else
             {
+                // A day was missed: the chain starts again from today.
+                PlayerPrefs.SetInt("ChainDay", 0);
+                PlayerPrefs.SetString("LastRewardLogin", new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, 0, 0, 0).ToString("o", CultureInfo.InvariantCulture));
                 return;
             }
         }

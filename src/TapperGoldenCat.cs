@@ -40,6 +40,7 @@ public class TapperGoldenCat : MonoBehaviour
 
         if (!Tapped)
         {
+            Tapped = true;
             GoldenCatManager.instance.UpdateTime();
             StartCoroutine(DisableAfterTime());
         }

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -39,6 +41,11 @@ public class AlbumAndShopTests
         Play.Do("drag AlbumStrip -300 0");
         Assert.True(Play.Get<Image>("CatPageBubble_1").color == Color.white);
         Assert.False(Play.Get<Image>("CatPageBubble_0").color == Color.white);
+        // With 20 items the third page holds the last two.
+        PlayerPrefs.SetInt("UNLOCKEDI_19", 1);
+        Play.Restart(() => { for (int id = 19; id <= 20; id++) Object.Instantiate(Play.Get("18")).GetComponent<SceneItem>().ID = id; });
+        Play.Do("click InventoryManager EnableSelectorButtons", "click InventoryManager OpenCollectorById 0", "click InventoryManager NextPage");
+        Assert.Equal("item_18", Img("AlbumImage_9"));
     }
 
     [Fact]
@@ -110,6 +117,10 @@ public class AlbumAndShopTests
         Play.Do("click CatMosquino OpenGlassTab", "click Glass2 OnTap");
         Assert.False(Play.Shown("QuestionBox"));
         Assert.Equal(0, Play.Gems);
+        // A short tab after a long one keeps a positive content height.
+        for (int i = 0; i < 10; i++) CatDressManager.instance.HatItems.Add(CatDressManager.instance.HatItems[0]);
+        Play.Do("click CatMosquino OpenHatTab", "click CatMosquino OpenGlassTab");
+        Assert.True(Play.Get<RectTransform>("BoutiqueContent").sizeDelta.y > 0);
     }
 
     [Fact]
@@ -128,8 +139,14 @@ public class AlbumAndShopTests
         Assert.True(Play.Coins > 0);
         int score = int.Parse(Play.Text("MiniGameScore"));
         Assert.True(score > 0);
+        // Bubbles taken again from the pool can be tapped.
+        Play.Do("wait 5");
+        Assert.All(Object.FindObjectsOfType<BubblePopper>(), b => Assert.True(b.Tapped || b.GetComponent<Animator>().GetBool("SelfPop") || b.GetComponent<Image>().raycastTarget));
         Play.Do("back", "wait 0.1");
         Assert.False(Play.Shown("MiniGame"));
+        // Ending the game puts each bubble back in the pool once.
+        var pool = (Stack<BubblePopper>)typeof(GamePoppeer).GetField("Poppers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GamePoppeer.instance);
+        Assert.Equal(pool.Count, pool.Distinct().Count());
         Assert.True(Play.Logged("ExitPopperGame bubbles=" + score));
         Assert.Equal(score, GooglePlayManager.Scores["YOUR_LEADERBOARD_ID"]);
         Assert.Equal(score, GameCenterManager.Scores.Values.Single());

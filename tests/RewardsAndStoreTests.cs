@@ -52,7 +52,7 @@ public class RewardsAndStoreTests
     {
         Play.Home();
         Assert.Equal(0, ChainDay);
-        Assert.Equal(DateTime.Today.ToString(), PlayerPrefs.GetString("LastRewardLogin"));
+        Assert.Equal(DateTime.Today, DateTime.Parse(PlayerPrefs.GetString("LastRewardLogin")));
         LastLogin(0, 1);
         Assert.True(Play.Logged("DailyReward day=1"));
         Assert.Equal((15, 1), (Play.Coins, ChainDay));
@@ -74,15 +74,17 @@ public class RewardsAndStoreTests
             Assert.Equal((coins, gems, day), (Play.Coins, Play.Gems, ChainDay));
             Assert.True(Stamped(day));
         }
-        foreach (int daysAgo in new[] { 0, 2 })
+        // The same day pays nothing; a missed day starts the chain again from today.
+        foreach (var (daysAgo, chain) in new[] { (0, 3), (2, 0) })
         {
             LastLogin(3, daysAgo);
-            Assert.Equal((0, 3), (Play.Coins, ChainDay));
+            Assert.Equal((0, chain), (Play.Coins, ChainDay));
             Assert.False(Play.Shown("Calendar"));
         }
+        Assert.Equal(DateTime.Today, DateTime.Parse(PlayerPrefs.GetString("LastRewardLogin")));
         PlayerPrefs.SetString("LastRewardLogin", DateTime.Today.AddDays(-1).ToString());
         Play.Do("resume", "wait 5");
-        Assert.Equal((30, 4), (Play.Coins, ChainDay));
+        Assert.Equal((15, 1), (Play.Coins, ChainDay));
         LastLogin(20, 0);
         Play.Do("click RewardedCalendar ShowCalendar");
         Assert.True(Stamped(20));

@@ -93,6 +93,16 @@ public class ServicesTests
         Assert.Equal(60, Play.Coins);
         Assert.False(Play.Shown("NewCatShare"));
         Assert.True(Play.Logged("ShareNewCat"));
+        // A refused permission ends the room shot: the flash goes and the game shows again.
+        PermissionsManager.Granted.Clear();
+        PermissionsManager.ActionPermissionsRequestCompleted += r =>
+        {
+            PermissionsManager.Granted.Clear();
+            foreach (AN_ManifestPermission p in r.RequestedPermissionsState.Keys.ToList()) r.RequestedPermissionsState[p] = AN_PermissionState.PERMISSION_DENIED;
+        };
+        Assert.DoesNotContain("[share]", Out("click InventoryManager Share", "click QuestionBox CallNoAction", "wait 2"));
+        Assert.False(Play.Shown("Flash") || Play.Shown("RoomCamera"));
+        Assert.True(Play.Shown("GameUI"));
     }
 
     [Fact]

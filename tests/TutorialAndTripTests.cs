@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -85,6 +86,40 @@ public class TutorialAndTripTests
         Assert.Equal(1, PlayerPrefs.GetInt(Trips));
     }
 
+    // The return time saved in one culture is read back after the phone's culture changed.
+    [Fact]
+    public void TripSurvivesCultureChange()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            Play.Home();
+            Send();
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            Play.Restart();
+            Assert.True(Play.Get<Animator>("Cat").GetBool("isHidden"));
+            Assert.EndsWith(" sec", Play.Text("CatTimer"));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    // The cat waits for both managers, whichever starts last.
+    [Fact]
+    public void CatWaitsForLateManager()
+    {
+        Play.Home();
+        Save(("moneyforcollege.txt?tag=WhoAmI", 3));
+        Play.Restart(() => Play.Get("ItemManager").SetActive(false));
+        Play.Get("ItemManager").SetActive(true);
+        Play.Do("wait 0.1");
+        Assert.Equal("skin_4", Sprite("Cat"));
+        Assert.True(CatShown);
+    }
+
     [Fact]
     public void LuckyTrip()
     {
@@ -122,6 +157,26 @@ public class TutorialAndTripTests
         Assert.Equal(1, PlayerPrefs.GetInt("UNLOCKEDI_" + item));
         Assert.Equal(0, PlayerPrefs.GetInt("SmileValue"));
         Assert.Equal(coins, Play.Coins);
+        // The item of a trip is restored by its id, also when the room's ids have a gap.
+        Send();
+        PlayerPrefs.SetInt("LastId", 18);
+        Play.Restart(() => Play.Get("1").SetActive(false));
+        Assert.Equal(18, ItemManager.instance.lastItem.ID);
+    }
+
+    // A duplicate item pays 25 coins, also when the room is dragged right after the take.
+    [Fact]
+    public void DuplicateItemPaysDuringDrag()
+    {
+        Play.Home();
+        for (int i = 1; i <= 18; i++) PlayerPrefs.SetInt("UNLOCKEDI_" + i, 1);
+        Play.Restart();
+        Send();
+        CallBack();
+        int coins = PlayerPrefs.GetInt("CoinsToAdd");
+        Play.Do("tap Cat", "drag Room -200 100", "wait 1");
+        Assert.Equal(coins + 25, Play.Coins);
+        Assert.False(Play.Shown("HandCoin"));
     }
 
     [Fact]
@@ -210,6 +265,8 @@ public class TutorialAndTripTests
         Cat.maincat.hasGem = true; // the 0.2% roll of NormalTravel
         CallBack();
         Assert.True(Play.Shown("HandGem") && Play.Logged("DogVisited thefts=6"));
+        Assert.Equal("doge", Sprite("Cat"));
+        Play.Restart();
         Assert.Equal("doge", Sprite("Cat"));
         Play.Do("tap Cat", "wait 1.5");
         Assert.Equal(5, Play.Gems);
