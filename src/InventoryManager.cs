@@ -139,6 +139,11 @@ public class InventoryManager : MonoBehaviour
         Cat.CatChangedName += UpdateCatTextLabel;
     }
 
+    void OnDestroy()
+    {
+        Cat.CatChangedName -= UpdateCatTextLabel;
+    }
+
     public void CallGameOver(int count)
     {
         GameOverBanner.SetActive(true);
