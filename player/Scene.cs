@@ -171,7 +171,7 @@ public static class Scene
         drag.DustParticle = Spr("Dust", world.transform, 0, 0, Blank("dust"), false).gameObject;
 
         cat.DogeSprite = Blank("doge", 200, 200);
-        cat.Jpsuckscooks = skins.ToArray();
+        cat.RandomSkins = skins.ToArray();
         cat.CatFace = Spr("CatFace", catGo.transform, 0, -2.2f, Blank("a1"));
         cat.HandCoin = Spr("HandCoin", catGo.transform, 0.6f, -3f, Blank("coin"), false);
         cat.HandGem = Spr("HandGem", catGo.transform, -0.6f, -3f, Blank("gem"), false);
@@ -278,8 +278,8 @@ public static class Scene
         im.CatBubbleColor = new Color(0.6f, 0.6f, 0.6f, 1);
         im.ItemGridBG = new Color(0.9f, 0.85f, 0.7f, 1);
         im.CatGridBG = new Color(0.75f, 0.85f, 0.95f, 1);
-        im.ItemBgSprite = new Color(1, 0.95f, 0.85f, 1);
-        im.CatalogueBgSprite = new Color(0.85f, 0.95f, 1, 1);
+        im.ItemBgColor = new Color(1, 0.95f, 0.85f, 1);
+        im.CatalogueBgColor = new Color(0.85f, 0.95f, 1, 1);
 
         GameObject inv = Panel("Album");
         im.Inventory = inv;

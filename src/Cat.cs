@@ -35,13 +35,13 @@ public class Cat : MonoBehaviour
     private Animator mAnimator;
     public SpriteRenderer itemRenderer;
     public static Action<string> CatChangedName;
-    private int SpriteName;
+    private int SkinID;
 
     public bool hasItem;
     public bool hasGem;
     public bool isKleptoing;
 
-    public Sprite[] Jpsuckscooks;
+    public Sprite[] RandomSkins;
     public SpriteRenderer CatFace;
     public SpriteRenderer HandCoin;
     public SpriteRenderer HandGem;
@@ -122,16 +122,16 @@ public class Cat : MonoBehaviour
         while (SpriteManager.instance == null || ItemManager.instance == null)
             yield return null;
 
-        SpriteName = CatDataManager.GetSavedSkinId();
+        SkinID = CatDataManager.GetSavedSkinId();
 
         // The room copy of the active skin is hidden so it is not shown beside the main cat.
-        if (ItemManager.instance.RoomCats != null && ItemManager.instance.RoomCats.ContainsKey(SpriteName))
-            ItemManager.instance.RoomCats[SpriteName].gameObject.SetActive(false);
+        if (ItemManager.instance.RoomCats != null && ItemManager.instance.RoomCats.ContainsKey(SkinID))
+            ItemManager.instance.RoomCats[SkinID].gameObject.SetActive(false);
 
         // -1 means no saved skin; the renderer then keeps its current sprite.
-        if (SpriteName != -1)
+        if (SkinID != -1)
         {
-            mRenderer.sprite = SpriteManager.instance.GetCatSpriteByID(SpriteName);
+            mRenderer.sprite = SpriteManager.instance.GetCatSpriteByID(SkinID);
             StartCoroutine(NotifyNameWhenReady());
         }
         UpdateCatState();
@@ -243,7 +243,7 @@ public class Cat : MonoBehaviour
         while (true)
         {
             yield return new WaitForSeconds(0.1f);
-            mRenderer.sprite = Jpsuckscooks[UnityEngine.Random.Range(0, Jpsuckscooks.Length)];
+            mRenderer.sprite = RandomSkins[UnityEngine.Random.Range(0, RandomSkins.Length)];
         }
     }
     public void TriggerCatSkinBought()
@@ -275,13 +275,13 @@ public class Cat : MonoBehaviour
     {
         if (CatChangedName != null)
         {
-            CatChangedName(BioManager.GetCatName(SpriteManager.instance.GetCatSpriteByID(SpriteName)));
+            CatChangedName(BioManager.GetCatName(SpriteManager.instance.GetCatSpriteByID(SkinID)));
         }
     }
 
     /// <summary>
     /// Waits 1 s for the hide animation before swapping. The old skin's room copy is shown again
-    /// before SpriteName changes, then the new skin's copy is hidden, so the same skin never
+    /// before SkinID changes, then the new skin's copy is hidden, so the same skin never
     /// appears twice.
     /// </summary>
     IEnumerator HideAndChangeSetSprite(Image CatUiImage)
@@ -293,24 +293,24 @@ public class Cat : MonoBehaviour
 
         yield return new WaitForSeconds(1f);
 
-        if (ItemManager.instance.RoomCats != null && ItemManager.instance.RoomCats.ContainsKey(SpriteName))
-            ItemManager.instance.RoomCats[SpriteName].gameObject.SetActive(true);
+        if (ItemManager.instance.RoomCats != null && ItemManager.instance.RoomCats.ContainsKey(SkinID))
+            ItemManager.instance.RoomCats[SkinID].gameObject.SetActive(true);
 
-        SpriteName = SpriteManager.instance.GetSkinIDBySprite(CatUiImage.sprite.name);
+        SkinID = SpriteManager.instance.GetSkinIDBySprite(CatUiImage.sprite.name);
 
-        if (ItemManager.instance.RoomCats != null && ItemManager.instance.RoomCats.ContainsKey(SpriteName))
-            ItemManager.instance.RoomCats[SpriteName].gameObject.SetActive(false);
+        if (ItemManager.instance.RoomCats != null && ItemManager.instance.RoomCats.ContainsKey(SkinID))
+            ItemManager.instance.RoomCats[SkinID].gameObject.SetActive(false);
 
         mRenderer.sprite = CatUiImage.sprite;
         UpdateCatName();
-        AnaliticsEvents.ChangedCatEvent(SpriteName);
+        AnaliticsEvents.ChangedCatEvent(SkinID);
 
         SoundManager.instance.PlaySound("long meow");
 
         currentState = eCatState.Shown;
         mAnimator.SetBool("isHidden", false);
         mAnimator.SetTrigger("ResetLogic");
-        CatDataManager.SaveSpriteData(SpriteName);
+        CatDataManager.SaveSpriteData(SkinID);
         // Cleared last so SetSprite accepts the next change only after this one finishes.
         ChangeSetCatRoutine = null;
     }
@@ -377,12 +377,12 @@ public class Cat : MonoBehaviour
 
     public void SaveCurrentColorSkin()
     {
-        CatDataManager.SaveSpriteData(SpriteName);
+        CatDataManager.SaveSpriteData(SkinID);
     }
 
     public void SaveCurrentSkin()
     {
-        PlayerPrefs.SetInt("UNLOCKEDS_" + SpriteName, 1);
+        PlayerPrefs.SetInt("UNLOCKEDS_" + SkinID, 1);
         PlayerPrefs.Save();
     }
 
@@ -394,52 +394,52 @@ public class Cat : MonoBehaviour
     {
         if (ItemManager.instance.LockedSkins.Count > 0)
         {
-            if (ItemManager.instance.RoomCats != null && ItemManager.instance.RoomCats.ContainsKey(SpriteName))
-                ItemManager.instance.RoomCats[SpriteName].gameObject.SetActive(true);
+            if (ItemManager.instance.RoomCats != null && ItemManager.instance.RoomCats.ContainsKey(SkinID))
+                ItemManager.instance.RoomCats[SkinID].gameObject.SetActive(true);
 
 
-            SpriteName = ItemManager.instance.LockedSkins[UnityEngine.Random.Range(0, ItemManager.instance.LockedSkins.Count)];
-            ItemManager.instance.UnlockedSkins.Add(SpriteName);
+            SkinID = ItemManager.instance.LockedSkins[UnityEngine.Random.Range(0, ItemManager.instance.LockedSkins.Count)];
+            ItemManager.instance.UnlockedSkins.Add(SkinID);
             // The analytics count includes the skin just added.
             AnaliticsEvents.CallNewCatEvent(ItemManager.instance.UnlockedSkins.Count);
-            PlayerPrefs.SetInt("UNLOCKEDS_" + SpriteName, 1);
+            PlayerPrefs.SetInt("UNLOCKEDS_" + SkinID, 1);
             PlayerPrefs.Save();
 
 
-            if (ItemManager.instance.LockedSkins != null && ItemManager.instance.LockedSkins.Contains(SpriteName))
+            if (ItemManager.instance.LockedSkins != null && ItemManager.instance.LockedSkins.Contains(SkinID))
             {
-                ItemManager.instance.LockedSkins.Remove(SpriteName);
+                ItemManager.instance.LockedSkins.Remove(SkinID);
             }
 
-            mRenderer.sprite = SpriteManager.instance.GetCatSpriteByID(SpriteName);
+            mRenderer.sprite = SpriteManager.instance.GetCatSpriteByID(SkinID);
             UpdateCatName();
-            CatDataManager.SaveSpriteData(SpriteName);
+            CatDataManager.SaveSpriteData(SkinID);
         }
     }
 
     /// <summary>
-    /// Unlocks onto the fake cat only; SpriteName and the main cat keep their current skin, so the
+    /// Unlocks onto the fake cat only; SkinID and the main cat keep their current skin, so the
     /// new skin's room copy is shown.
     /// </summary>
     public void UnlockRandomSkin(SpriteRenderer fakeCat)
     {
         if (ItemManager.instance.LockedSkins.Count > 0)
         {
-            int tspriteName = ItemManager.instance.LockedSkins[UnityEngine.Random.Range(0, ItemManager.instance.LockedSkins.Count)];
-            ItemManager.instance.UnlockedSkins.Add(tspriteName);
-            PlayerPrefs.SetInt("UNLOCKEDS_" + tspriteName, 1);
+            int tSkinID = ItemManager.instance.LockedSkins[UnityEngine.Random.Range(0, ItemManager.instance.LockedSkins.Count)];
+            ItemManager.instance.UnlockedSkins.Add(tSkinID);
+            PlayerPrefs.SetInt("UNLOCKEDS_" + tSkinID, 1);
             PlayerPrefs.Save();
 
-            if (ItemManager.instance.RoomCats != null && ItemManager.instance.RoomCats.ContainsKey(tspriteName))
-                ItemManager.instance.RoomCats[tspriteName].gameObject.SetActive(true);
+            if (ItemManager.instance.RoomCats != null && ItemManager.instance.RoomCats.ContainsKey(tSkinID))
+                ItemManager.instance.RoomCats[tSkinID].gameObject.SetActive(true);
 
 
-            if (ItemManager.instance.LockedSkins != null && ItemManager.instance.LockedSkins.Contains(tspriteName))
+            if (ItemManager.instance.LockedSkins != null && ItemManager.instance.LockedSkins.Contains(tSkinID))
             {
-                ItemManager.instance.LockedSkins.Remove(tspriteName);
+                ItemManager.instance.LockedSkins.Remove(tSkinID);
             }
 
-            fakeCat.sprite = SpriteManager.instance.GetCatSpriteByID(tspriteName);
+            fakeCat.sprite = SpriteManager.instance.GetCatSpriteByID(tSkinID);
         }
     }
 
@@ -450,8 +450,8 @@ public class Cat : MonoBehaviour
     {
         if (ItemManager.instance.LockedSkins.Count > 0)
         {
-            SpriteName = ItemManager.instance.LockedSkins[UnityEngine.Random.Range(0, ItemManager.instance.LockedSkins.Count)];
-            mRenderer.sprite = SpriteManager.instance.GetCatSpriteByID(SpriteName);
+            SkinID = ItemManager.instance.LockedSkins[UnityEngine.Random.Range(0, ItemManager.instance.LockedSkins.Count)];
+            mRenderer.sprite = SpriteManager.instance.GetCatSpriteByID(SkinID);
             UpdateCatName();
         }
     }
@@ -460,10 +460,10 @@ public class Cat : MonoBehaviour
     /// </summary>
     public void UnlockCurrentSkin()
     {
-        ItemManager.instance.UnlockedSkins.Add(SpriteName);
-        if (ItemManager.instance.LockedSkins != null && ItemManager.instance.LockedSkins.Contains(SpriteName))
+        ItemManager.instance.UnlockedSkins.Add(SkinID);
+        if (ItemManager.instance.LockedSkins != null && ItemManager.instance.LockedSkins.Contains(SkinID))
         {
-            ItemManager.instance.LockedSkins.Remove(SpriteName);
+            ItemManager.instance.LockedSkins.Remove(SkinID);
         }
     }
 
@@ -475,7 +475,7 @@ public class Cat : MonoBehaviour
         mAnimator.SetBool("isHidden", false);
         CatBackUI.SetActive(false);
         StartCoroutine(ShowShareDelay());
-        mRenderer.sprite = SpriteManager.instance.CatSkinsPairs[SpriteName];
+        mRenderer.sprite = SpriteManager.instance.CatSkinsPairs[SkinID];
         UpdateCatName();
         CatFace.sprite = SpriteManager.instance.GetCatFaceByName("a2");
 
@@ -484,9 +484,9 @@ public class Cat : MonoBehaviour
             // GetInt returns 0 for a missing key, so the coin stays hidden when no coins were
             // rolled.
             HandCoin.gameObject.SetActive(PlayerPrefs.GetInt("CoinsToAdd") == 0 ? false : true);
-            CatFace.sprite = SpriteManager.instance.GetCatFaceByName(CatNormalFaces[(int)(UnityEngine.Random.Range(0, CatNormalFaces.Length))]);
+            CatFace.sprite = SpriteManager.instance.GetCatFaceByName(CatNormalFaces[UnityEngine.Random.Range(0, CatNormalFaces.Length)]);
             // Chosen now and shown by DelayCatFace when the item is taken.
-            LastFaceID = (int)UnityEngine.Random.Range(0, CatOpenFaces.Length);
+            LastFaceID = UnityEngine.Random.Range(0, CatOpenFaces.Length);
             hasItem = true;
             CatDataManager.SaveHadGem(hasGem);
 

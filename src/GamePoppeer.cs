@@ -81,11 +81,11 @@ public class GamePoppeer : MonoBehaviour {
 	}
 
 	BubblePopper CreateBubble() {
-		BubblePopper actualPrefab = (BubblePopper)GameObject.Instantiate(prefab);
-		actualPrefab.gameObject.SetActive(false);
-		actualPrefab.transform.SetParent(RectArea.parent);
-		CreatedPoppers.Add(actualPrefab);
-		return actualPrefab;
+		BubblePopper newPopper = GameObject.Instantiate(prefab);
+		newPopper.gameObject.SetActive(false);
+		newPopper.transform.SetParent(RectArea.parent);
+		CreatedPoppers.Add(newPopper);
+		return newPopper;
 	}
 
 	void DisablePoppers() {

@@ -23,19 +23,17 @@ public class GoldenCatManager : MonoBehaviour
 		{
 			return;
 		}
-		int num = 0;
+		int hoursSinceGold = 0;
 		if (PlayerPrefs.HasKey("LastGoldDate"))
 		{
-			DateTime dateTime = CatDataManager.ParseSavedDate(PlayerPrefs.GetString("LastGoldDate"));
-			TimeSpan timeSpan = DateTime.Now - dateTime;
-			num += (int)timeSpan.TotalHours;
-			Debug.Log(num);
+			hoursSinceGold += (int)(DateTime.Now - CatDataManager.ParseSavedDate(PlayerPrefs.GetString("LastGoldDate"))).TotalHours;
+			Debug.Log(hoursSinceGold);
 		}
 		else
 		{
 			UpdateTime();
 		}
-		if (UnityEngine.Random.Range(0, 11) < num)
+		if (UnityEngine.Random.Range(0, 11) < hoursSinceGold)
 		{
 			if (!PlayerPrefs.HasKey("GoldTutorial"))
 			{
@@ -62,19 +60,17 @@ public class GoldenCatManager : MonoBehaviour
 			{
 				return;
 			}
-			int num = 0;
+			int hoursSinceGold = 0;
 			if (PlayerPrefs.HasKey("LastGoldDate"))
 			{
-				DateTime dateTime = CatDataManager.ParseSavedDate(PlayerPrefs.GetString("LastGoldDate"));
-				TimeSpan timeSpan = DateTime.Now - dateTime;
-				num += (int)timeSpan.TotalHours;
-				Debug.Log(num);
+				hoursSinceGold += (int)(DateTime.Now - CatDataManager.ParseSavedDate(PlayerPrefs.GetString("LastGoldDate"))).TotalHours;
+				Debug.Log(hoursSinceGold);
 			}
 			else
 			{
 				UpdateTime();
 			}
-			if (UnityEngine.Random.Range(0, 11) < num)
+			if (UnityEngine.Random.Range(0, 11) < hoursSinceGold)
 			{
 				if (!PlayerPrefs.HasKey("GoldTutorial"))
 				{

@@ -32,8 +32,8 @@ public class InventoryManager : MonoBehaviour
     public SpriteRenderer Food;
     public Image bgInventoryRenderer;
 
-    public Color CatalogueBgSprite;
-    public Color ItemBgSprite;
+    public Color CatalogueBgColor;
+    public Color ItemBgColor;
 
     public Sprite BookClosedSprite;
     public Sprite BookOpenSprite;
@@ -213,12 +213,12 @@ public class InventoryManager : MonoBehaviour
         {
             if (Cat.maincat.FakeCat.gameObject.activeInHierarchy)
             {
-                NewCatShare.gameObject.SetActive(true);
+                NewCatShare.SetActive(true);
                 NewCatShare.GetComponent<NewCatShare>().EnableCatShare(Cat.maincat.FakeCat.sprite);
                 return;
             }
         }
-        NewCatShare.gameObject.SetActive(true);
+        NewCatShare.SetActive(true);
         NewCatShare.GetComponent<NewCatShare>().EnableCatShare(Cat.maincat.GetComponent<SpriteRenderer>().sprite);
     }
 
@@ -296,9 +296,9 @@ public class InventoryManager : MonoBehaviour
         UpdateBuyRandomButton();
     }
 
-    void UpdateGemText(int iCoins)
+    void UpdateGemText(int iGems)
     {
-        GemText.text = iCoins.ToString();
+        GemText.text = iGems.ToString();
     }
 
     void Update()
@@ -420,7 +420,7 @@ public class InventoryManager : MonoBehaviour
                 KeyValuePair<float, float> kv = itemManager.GetItemRatio();
 
                 TopPageText.text = kv.Key + "/" + kv.Value;
-                bgInventoryRenderer.color = ItemBgSprite;
+                bgInventoryRenderer.color = ItemBgColor;
             }
             else
             {
@@ -435,7 +435,7 @@ public class InventoryManager : MonoBehaviour
                 KeyValuePair<float, float> kv = itemManager.GetSkinRatio();
 
                 TopPageText.text = kv.Key + "/" + kv.Value;
-                bgInventoryRenderer.color = CatalogueBgSprite;
+                bgInventoryRenderer.color = CatalogueBgColor;
             }
         }
         else
@@ -809,7 +809,7 @@ public class InventoryManager : MonoBehaviour
             Boutique.SetActive(false);
             return;
         }
-        if (gamePopper.GetComponent<GamePoppeer>().OnGame)
+        if (gamePopper.OnGame)
         {
             gamePopper.EndGame();
             return;

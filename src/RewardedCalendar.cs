@@ -43,8 +43,8 @@ public class RewardedCalendar : MonoBehaviour
         
         if(PlayerPrefs.HasKey("ChainDay"))
         {
-            var Temp =PlayerPrefs.GetInt("ChainDay");
-            if (Temp <= 16)
+            var SavedChainDay =PlayerPrefs.GetInt("ChainDay");
+            if (SavedChainDay <= 16)
             {
                 CanExit = true;
                 GridOne.SetActive(true);
@@ -52,7 +52,7 @@ public class RewardedCalendar : MonoBehaviour
                 gridObjects = GridOne.GetComponentsInChildren<GridObject>();
                 for (var i = 0; i < gridObjects.Length; i++)
                 {
-                    if (i <= Temp-1)
+                    if (i <= SavedChainDay-1)
                     gridObjects[i].StampImage.enabled = true;
                     else
                         gridObjects[i].StampImage.enabled = false;
@@ -66,7 +66,7 @@ public class RewardedCalendar : MonoBehaviour
                 gridObjects = GridTwo.GetComponentsInChildren<GridObject>();
                 for (var i = 0; i < gridObjects.Length; i++)
                 {
-                    if (i <= Temp-16)
+                    if (i <= SavedChainDay-16)
                         gridObjects[i].StampImage.enabled = true;
                     else
                         gridObjects[i].StampImage.enabled = false;
@@ -194,7 +194,7 @@ public class RewardedCalendar : MonoBehaviour
                         ItemManager.instance.AddAndSaveGems(gridObjects[i].RewardAmmount);
                     }
                     SoundManager.instance.PlaySound("Coin get");
-                    var tempParticle = Instantiate(gridObjects[i].RewardImage.gameObject, gridObjects[i].RewardImage.transform.position, gridObjects[i].RewardImage.transform.rotation) as GameObject;
+                    var tempParticle = Instantiate(gridObjects[i].RewardImage.gameObject, gridObjects[i].RewardImage.transform.position, gridObjects[i].RewardImage.transform.rotation);
                     var tempRend = tempParticle.GetComponent<Image>();
                     tempRend.transform.SetParent(gridObjects[i].RewardImage.transform.parent);
                     tempRend.transform.localScale = new Vector3(1, 1, 1);
@@ -269,7 +269,7 @@ public class RewardedCalendar : MonoBehaviour
                         ItemManager.instance.AddAndSaveGems(gridObjects[i].RewardAmmount);
                     }
                     SoundManager.instance.PlaySound("Coin get");
-                    var tempParticle = Instantiate(gridObjects[i].RewardImage.gameObject, gridObjects[i].RewardImage.transform.position, gridObjects[i].RewardImage.transform.rotation) as GameObject;
+                    var tempParticle = Instantiate(gridObjects[i].RewardImage.gameObject, gridObjects[i].RewardImage.transform.position, gridObjects[i].RewardImage.transform.rotation);
                     var tempRend = tempParticle.GetComponent<Image>();
                     tempRend.transform.SetParent(gridObjects[i].RewardImage.transform.parent);
                     tempRend.transform.localScale = new Vector3(1, 1, 1);

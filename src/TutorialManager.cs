@@ -101,15 +101,15 @@ public class TutorialManager : MonoBehaviour
         iObject.SetActive(false);
     }
 
-    public void UpdateCountTriggers(int x)
+    public void UpdateCountTriggers(int TripCount)
     {
         for (int Index = 0; Index < CountTriggerPairs.Count; Index++)
         {
-            if(CountTriggerPairs[Index].TriggerCount < x)
+            if(CountTriggerPairs[Index].TriggerCount < TripCount)
             {
                 CountTriggerPairs[Index].lObject.SetActive(true);
             }
-            else if(CountTriggerPairs[Index].TriggerCount == x)
+            else if(CountTriggerPairs[Index].TriggerCount == TripCount)
             {
 
                 CountTriggerPairs[Index].lObject.SetActive(true);
@@ -280,7 +280,7 @@ public class TutorialManager : MonoBehaviour
         UnlockMoreCatsUI.SetActive(false);
         MoodTutorialWindow.SetActive(false);
         AnaliticsEvents.TutorrialEvent("Tutorial7");
-        LastDialogueUI.gameObject.SetActive(true);
+        LastDialogueUI.SetActive(true);
         Cat.maincat.SaveCurrentSkin();
         SoundManager.instance.PlaySound("pop2");
     }

@@ -15,7 +15,7 @@ public class Sheet1Row : IGoogle2uRow
 	/// The first argument is not stored, and a null language entry makes Trim throw.
 	/// </summary>
 	public Sheet1Row(
-		string __sale, 
+		string __ID, 
 		string __EN, string __SP, string __FR)
 	{
 		_EN = __EN.Trim();
