@@ -48,7 +48,7 @@ public class CatChanel : MonoBehaviour {
 
 	void CreateShopItemsAtContent(ref List<DressPair> dressData, RectTransform content, eSlotDressType dressType) {
 		for (int i = 0; i < dressData.Count; i++) {
-			StoreItem storeItem = GameObject.Instantiate<StoreItem>(slotPrefab).GetComponent<StoreItem>();
+			StoreItem storeItem = GameObject.Instantiate<StoreItem>(slotPrefab);
 			storeItem.transform.SetParent(content, false);
 			eStoreItemState rState = eStoreItemState.locked;
 			if(PlayerPrefs.HasKey(CatDressManager.GetKeyByDressType(dressType)) && PlayerPrefs.GetInt(CatDressManager.GetKeyByDressType(dressType)) == dressData[i].ID){

@@ -34,7 +34,7 @@ public class CatMosquino : MonoBehaviour {
 
 	void CreateBaseSlotItems() {
 		for (int i = 0; i < StoreItemsQuantity; i++) {
-			StoreItem storeItem = GameObject.Instantiate<StoreItem>(slotPrefab).GetComponent<StoreItem>();
+			StoreItem storeItem = GameObject.Instantiate<StoreItem>(slotPrefab);
 			storeItem.transform.SetParent(StoreContent.transform);
 			storeItem.transform.localScale = Vector3.one;
 			storeItem.gameObject.SetActive(false);
@@ -45,7 +45,7 @@ public class CatMosquino : MonoBehaviour {
 
 	StoreItem GetStoreItemFromList(int ID) {
 		if (storeItems.Count <= ID) {
-			StoreItem storeItem = GameObject.Instantiate<StoreItem>(slotPrefab).GetComponent<StoreItem>();
+			StoreItem storeItem = GameObject.Instantiate<StoreItem>(slotPrefab);
 			storeItem.transform.SetParent(StoreContent.transform);
 			storeItem.transform.localScale = Vector3.one;
 			storeItems.Add(storeItem);

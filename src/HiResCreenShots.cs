@@ -31,7 +31,7 @@ public class HiResCreenShots : MonoBehaviour
 
 	public void TakeScreen()
 	{
-		base.gameObject.SetActive(true);
+		gameObject.SetActive(true);
 		StartCoroutine(TakeScreenShot());
 	}
 
@@ -69,8 +69,8 @@ public class HiResCreenShots : MonoBehaviour
 			}
 			if (!hasWritePermission)
 			{
-				Flash.gameObject.SetActive(value: false);
-				base.gameObject.SetActive(value: false);
+				Flash.gameObject.SetActive(false);
+				gameObject.SetActive(false);
 				yield break;
 			}
 		}
@@ -79,12 +79,12 @@ public class HiResCreenShots : MonoBehaviour
 			OriginalCatVector = CatPivot.transform.position;
 		}
 		CatPivot.transform.position = Vector3.zero;
-		InventoryManager.instance.GameUI.SetActive(value: false);
+		InventoryManager.instance.GameUI.SetActive(false);
 		yield return new WaitForEndOfFrame();
 		RenderTexture active = RenderTexture.active;
 		RenderTexture.active = camOV.targetTexture;
 		camOV.Render();
-		Texture2D texture2D = new Texture2D(camOV.targetTexture.width, camOV.targetTexture.height, TextureFormat.RGB24, mipChain: false);
+		Texture2D texture2D = new Texture2D(camOV.targetTexture.width, camOV.targetTexture.height, TextureFormat.RGB24, false);
 		texture2D.ReadPixels(new Rect(0f, 0f, camOV.targetTexture.width, camOV.targetTexture.height), 0, 0);
 		texture2D.Apply();
 		RenderTexture.active = active;
@@ -92,19 +92,18 @@ public class HiResCreenShots : MonoBehaviour
 		CatPivot.transform.position = OriginalCatVector;
 		OriginalCatVector = Vector3.zero;
 		byte[] bytes = texture2D.EncodeToPNG();
-		string filename = fileName(Convert.ToInt32(texture2D.width), Convert.ToInt32(texture2D.height));
+		string filename = fileName(texture2D.width, texture2D.height);
 		path = Application.persistentDataPath + "/" + filename;
-		string textOnRow = LocalizeText.GetTextOnRow(Google2u.Sheet1.rowIds.Sharing_Text_1);
-		AndroidSocialGate.StartShareIntent("KleptoKats!!", textOnRow, texture2D, string.Empty);
+		AndroidSocialGate.StartShareIntent("KleptoKats!!", LocalizeText.GetTextOnRow(Google2u.Sheet1.rowIds.Sharing_Text_1), texture2D, string.Empty);
 		Destroy(texture2D);
 		while (Flash.color.a > 0f)
 		{
 			Flash.color = new Color(1f, 1f, 1f, Flash.color.a - 0.05f);
 			yield return new WaitForFixedUpdate();
 		}
-		Flash.gameObject.SetActive(value: false);
-		base.gameObject.SetActive(value: false);
-		InventoryManager.instance.GameUI.SetActive(value: true);
+		Flash.gameObject.SetActive(false);
+		gameObject.SetActive(false);
+		InventoryManager.instance.GameUI.SetActive(true);
 		AnaliticsEvents.ShareRoomEvent();
 	}
 }

@@ -187,7 +187,7 @@ public class IOSPurchaseManager : MonoBehaviour
 					AnaliticsEvents.PurchaseIAPFOUR(productById.Id, (decimal)productById.Price, productById.CurrencyCode, response.Receipt, null);
 				}
 			}
-			instance.ThankYou.SetActive(value: true);
+			instance.ThankYou.SetActive(true);
 			AnaliticsEvents.PurchaseCompleted();
 			break;
 		}

@@ -109,8 +109,7 @@ public class InventoryScrollChunk : MonoBehaviour {
     }
 
     public void UpdateCatMirrors() {
-        int Index = 9 * CurrentPage;
-        int j = Index;
+        int j = 9 * CurrentPage;
         for(int i = 0; i < Mirrors.Length; i++) {
             
             if(j < SpriteManager.instance.CatSkins.Count) {
@@ -184,8 +183,7 @@ public class InventoryScrollChunk : MonoBehaviour {
     }
 
     public void UpdateItemMirrors() {
-        int Index = 9 * CurrentPage;
-        int j = Index;
+        int j = 9 * CurrentPage;
         for(int i = 0; i < Mirrors.Length; i++) {
             if(Mirrors[i].transform.childCount > 0) {
                 Mirrors[i].transform.GetChild(0).gameObject.SetActive(false);

@@ -41,7 +41,7 @@ public class ItemManager : MonoBehaviour {
     public int lastItemID;
 
     public void AddHappiness(int HappyValue) {
-        if(HappyValue > 0 && HappyLevel + HappyValue <= 100) {
+        if(HappyValue > 0 && HappyLevel + HappyValue <= MaxHappyLevel) {
             HappyLevel += HappyValue;
             if(UpdateHappyData != null) {
                 UpdateHappyData(HappyLevel / 100.0f);
@@ -120,8 +120,7 @@ public class ItemManager : MonoBehaviour {
     }
 
     public bool CanTransformCoinsToGems() {
-        int a = Coins - COINSTOGEM;
-        return a >= 0;
+        return Coins - COINSTOGEM >= 0;
     }
     public void TransformCoinsToGems() {
         if(CanTransformCoinsToGems()) {
@@ -248,13 +247,13 @@ public class ItemManager : MonoBehaviour {
     }
 
     public float GetFixedLuck() {
-        if(((float)CurrentLuck / (float)MaxLuckLevel) > 1) {
+        if(((float)CurrentLuck / MaxLuckLevel) > 1) {
             return 1;
         }
-        return (float)CurrentLuck / (float)MaxLuckLevel;
+        return (float)CurrentLuck / MaxLuckLevel;
     }
     public void SetLuckPorcentage(float Value) {
-        CurrentLuck = Mathf.RoundToInt(Value * MaxLuckLevel / 1);
+        CurrentLuck = Mathf.RoundToInt(Value * MaxLuckLevel);
     }
 
 
@@ -262,12 +261,7 @@ public class ItemManager : MonoBehaviour {
         return Coins;
     }
     public void AddCoins(int iCoins) {
-        int Before = Coins;
         Coins += iCoins;
-
-        if(Before < Coins) {
-
-        }
 
         if(CoinsChanged != null) {
             CoinsChanged(Coins);
@@ -291,8 +285,7 @@ public class ItemManager : MonoBehaviour {
     }
 
     public bool CanBuyWGems(int Price) {
-        int a = Gems - Price;
-        if(a >= 0) {
+        if(Gems - Price >= 0) {
             return true;
         }
         return false;
@@ -309,9 +302,7 @@ public class ItemManager : MonoBehaviour {
     }
 
     public void UseAndSaveGems(int Ammount) {
-        int a = Gems - Ammount;
-
-        if(a > 0) {
+        if(Gems - Ammount > 0) {
 
             Gems -= Ammount;
 
@@ -455,7 +446,7 @@ public class ItemManager : MonoBehaviour {
     }
 
     public void SetRandomLockedItem() {
-        lastItem = RoomItems[LockedItems.ToArray()[Random.Range(0, LockedItems.Count)]];
+        lastItem = RoomItems[LockedItems[Random.Range(0, LockedItems.Count)]];
         lastItemID = lastItem.ID;
     }
 

@@ -13,7 +13,7 @@ public class NewCatShare : MonoBehaviour {
         BgImage.sprite = SpriteManager.instance.ShareBGSprite;
         ExitImage.SetActive(true);
         CatName.gameObject.SetActive(false);
-        ShareButton.gameObject.SetActive(true);
+        ShareButton.SetActive(true);
 
 
         CatImage.sprite = CatSkin;
@@ -23,7 +23,7 @@ public class NewCatShare : MonoBehaviour {
         ExitImage.SetActive(false);
         CatName.gameObject.SetActive(true);
         CatName.text = BioManager.GetCatName(CatImage.sprite);
-        ShareButton.gameObject.SetActive(false);
+        ShareButton.SetActive(false);
     }
 
 }

@@ -92,7 +92,7 @@ public class SoundManager : MonoBehaviour
 
     void CreateSource()
     {
-        AudioSource NewSource = gameObject.AddComponent<AudioSource>() as AudioSource;
+        AudioSource NewSource = gameObject.AddComponent<AudioSource>();
         NewSource.loop = false;
         NewSource.playOnAwake = false;
         NewSource.Stop();
@@ -101,14 +101,12 @@ public class SoundManager : MonoBehaviour
 
     AudioSource GetSource()
     {
-        AudioSource TempSource = null;
         if (Sources.Count <= 0)
         {
             CreateSource();
         }
-        TempSource = Sources.Pop();
 
-        return TempSource;
+        return Sources.Pop();
     }
 
     public void MuteSound()

@@ -52,7 +52,7 @@ public class SpriteManager : MonoBehaviour {
                     }
                     if(shareBGSprite != null)
                     Resources.UnloadAsset(shareBGSprite);
-                    shareBGSprite = Resources.Load<Sprite>("Sprites/NewCatShareBG/banner1") as Sprite;
+                    shareBGSprite = Resources.Load<Sprite>("Sprites/NewCatShareBG/banner1");
                     break;
 
                 case 1:
@@ -62,7 +62,7 @@ public class SpriteManager : MonoBehaviour {
                     }
                     if (shareBGSprite != null)
                         Resources.UnloadAsset(shareBGSprite);
-                    shareBGSprite = Resources.Load<Sprite>("Sprites/NewCatShareBG/banner2") as Sprite;
+                    shareBGSprite = Resources.Load<Sprite>("Sprites/NewCatShareBG/banner2");
                     break;
 
                 case 2:
@@ -72,7 +72,7 @@ public class SpriteManager : MonoBehaviour {
                     }
                     if (shareBGSprite != null)
                         Resources.UnloadAsset(shareBGSprite);
-                    shareBGSprite = Resources.Load<Sprite>("Sprites/NewCatShareBG/banner3") as Sprite;
+                    shareBGSprite = Resources.Load<Sprite>("Sprites/NewCatShareBG/banner3");
                     break;
                 default:
                     break;
@@ -128,7 +128,7 @@ public class SpriteManager : MonoBehaviour {
 
     public void RunHearthParticle(Vector3 iPosition)
     {
-       Vector3 CirclePositionModifier =(Vector3)Random.insideUnitCircle;
+       Vector3 CirclePositionModifier = Random.insideUnitCircle;
         if(CirclePositionModifier.y < 0)
         {
             CirclePositionModifier.y *= -1;
